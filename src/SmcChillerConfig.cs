@@ -8,7 +8,6 @@ using System.IO.Ports;
 using Aurora.Api;
 using Aurora.Api.Devices;
 using Aurora.Api.Utils;
-using Aurora.Api.Extensions;
 namespace AuroraChiller
 {
     /// <summary>

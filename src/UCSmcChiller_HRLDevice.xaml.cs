@@ -1,7 +1,5 @@
 using Aurora.Api;
 using Aurora.Api.Devices;
-using Aurora.Api.Importer;
-using Aurora.Api.Services.InstrumentInformation;
 using Aurora.Api.Utils;
 using PropertyTools.DataAnnotations;
 using System.Windows;
