@@ -931,8 +931,8 @@ namespace AuroraChiller
                 strReg = "0041";
 
             // Arguments go in as (strFunc, strValue, strReg) while WriteRegister takes (Reg,
-            // value, Func). The frame builder uses only the third argument, so the 0040/0041
-            // register code is what ends up in the frame.
+            // value, Func). The frame is built as address + first + third + second, so it reads
+            // address, 06, register 0040/0041, value.
             return WriteRegister(strFunc, strValue, strReg);
         }
 
@@ -1023,13 +1023,13 @@ namespace AuroraChiller
         }
 
         /// <summary>
-        /// The same 17-byte layout as the read frame. Address + "06" + Func + value must total 12
-        /// hex characters, so Func and value must be 4 characters each. The Reg argument is not
-        /// placed in the frame.
+        /// The same 17-byte layout as the read frame. Address + Reg (the function code) + Func
+        /// (the register) + value must total 12 hex characters, so Func and value must be 4
+        /// characters each.
         /// </summary>
         private byte[] CreateWriteRegisterMsg(string Reg, string value, string Func)
         {
-            string strMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + "06" + Func + value;
+            string strMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + Reg + Func + value;
             byte[] writeMsg = new byte[LENGTH_READ_REGISTER_MSG];
             byte[] msg = HexStringToByteArray(strMsg);
             byte[] cmdBytes = Encoding.Default.GetBytes(strMsg);
@@ -1047,7 +1047,7 @@ namespace AuroraChiller
 
         private string CreateWriteRegisterMsgTest(string Reg, string value, string Func)
         {
-            string strMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + "06" + Func + value;
+            string strMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + Reg + Func + value;
             byte[] writeMsg = new byte[LENGTH_READ_REGISTER_MSG];
             byte[] msg = HexStringToByteArray(strMsg);
             byte[] cmdBytes = Encoding.Default.GetBytes(strMsg);

@@ -44,6 +44,12 @@ namespace ChillerStandIn
         public string[] DongShinValues { get; } = { "", "0", "+00.0", "+00.0", "+00.0", "+00.0", "+00.0", "+00.0", "0" };
 
         /// <summary>
+        /// When set, sent once in place of the next answer (empty: no answer), for a test to
+        /// give a reply the tables would not.
+        /// </summary>
+        public byte[] NextReply { get; set; }
+
+        /// <summary>
         /// Gets one line for each frame answered.
         /// </summary>
         public Action<string> Log { get; set; }
@@ -122,6 +128,11 @@ namespace ChillerStandIn
 
         private void Reply(byte[] reply)
         {
+            if (NextReply != null)
+            {
+                reply = NextReply;
+                NextReply = null;
+            }
             if (reply != null && _Running)
             {
                 _Port.Write(reply, 0, reply.Length);
