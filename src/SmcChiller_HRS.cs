@@ -214,9 +214,9 @@ namespace AuroraChiller
 
         private byte[] CreateReadRegisterMsg()
         {
-            // Function 03 reading 0x11 (17) registers starting at 0000. The frame is ':' + 12
+            // Function 03 reading 0x0011 (17) registers starting at 0000. The frame is ':' + 12
             // ASCII chars + 2 LRC chars + CR LF = 17 bytes, which is why the LRC goes at index 13.
-            string asciiMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + "030000" + "11";
+            string asciiMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + "030000" + "0011";
             byte[] msgToSend = new byte[17];
 
             // The LRC is computed over the binary value of the hex pairs, not over the ASCII
@@ -268,11 +268,11 @@ namespace AuroraChiller
         {
 
             // Index 0 is ':' and 1-2 are the slave address. Indices 3-4 must be function "03" and
-            // 5-6 the byte count 0x16. A different count means a different frame, so no field is
-            // parsed from it.
+            // 5-6 the byte count 0x22 (17 registers). A different count means a different frame,
+            // so no field is parsed from it.
             if (responseMsg[3] != (byte)'0' || responseMsg[4] != (byte)'3')
                 return false;
-            if (responseMsg[5] != (byte)'1' || responseMsg[6] != (byte)'6')
+            if (responseMsg[5] != (byte)'2' || responseMsg[6] != (byte)'2')
                 return false;
 
             string returedMsg;
