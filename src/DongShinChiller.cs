@@ -281,8 +281,8 @@ namespace AuroraChiller
         }
 
         /// <summary>
-        /// Builds the 6-byte read frame "01", '1', BYTE_0+code inside the lock. For example, code 7
-        /// makes the digit '7'.
+        /// Sends the 6-byte read frame "01", '1', BYTE_0+code inside the lock and returns the text
+        /// of the reply STX value CR, empty when none came. For example, code 7 makes the digit '7'.
         /// </summary>
         private string GetValueString(string cmd, int value)
         {
@@ -307,7 +307,14 @@ namespace AuroraChiller
                 //06. CR(carriage return)
                 command[5] = BYTE_CR;
 
-                // Always returns empty, so every getter currently gets the not-a-number sentinel.
+                if (this.Write(command, 0))
+                {
+                    byte[] response = new byte[16];
+                    if (this.ReadMessage(response, BYTE_STX, BYTE_CR) > 0)
+                    {
+                        return Encoding.Default.GetString(response, 1, Array.IndexOf(response, BYTE_CR) - 1);
+                    }
+                }
                 return string.Empty;
             }
 

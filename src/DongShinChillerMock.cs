@@ -124,9 +124,6 @@ namespace AuroraChiller
 
         public override int GetCoolingOnStatus()
         {
-            // Each read flips the cooling state before returning it, so consecutive reads
-            // alternate between 0 and 1.
-            this.coolingState = !this.coolingState;
             return Convert.ToInt32(this.coolingState);
         }
 

@@ -39,9 +39,10 @@ namespace ChillerStandIn
 
         /// <summary>
         /// DongShin values by read code: 1 cooling, 2 target, 3/4 low 1/2, 5/6 high 1/2,
-        /// 7 current temperature, 8 error. Sent as they stand.
+        /// 7 current temperature, 8 error. Cooling and error go out as whole numbers, the others
+        /// with their sign and one decimal, such as "+25.5".
         /// </summary>
-        public string[] DongShinValues { get; } = { "", "0", "+00.0", "+00.0", "+00.0", "+00.0", "+00.0", "+00.0", "0" };
+        public double[] DongShinValues { get; } = new double[9];
 
         /// <summary>
         /// When set, sent once in place of the next answer (empty: no answer), for a test to
@@ -253,20 +254,22 @@ namespace ChillerStandIn
             string text = Encoding.ASCII.GetString(frame.ToArray());
             if (text.Length == 6 && text.StartsWith("\u0002111"))
             {
-                DongShinValues[1] = text.Substring(4, 1);
-                Print("dongshin set 1 " + DongShinValues[1]);
+                DongShinValues[1] = text[4] - '0';
+                Print("dongshin set 1 " + text[4]);
                 return null;
             }
-            if (text.Length == 10 && text[1] == '1' && text[3] == '5' && text[2] >= '2' && text[2] <= '6')
+            if (text.Length == 10 && text[1] == '1' && text[3] == '5' && text[2] >= '2' && text[2] <= '6'
+                && double.TryParse(text.Substring(4, 5), NumberStyles.Float, CultureInfo.InvariantCulture, out double set))
             {
-                DongShinValues[text[2] - '0'] = text.Substring(4, 5);
-                Print("dongshin set " + text[2] + " " + DongShinValues[text[2] - '0']);
+                DongShinValues[text[2] - '0'] = set;
+                Print("dongshin set " + text[2] + " " + text.Substring(4, 5));
                 return null;
             }
             if (text.Length == 6 && text.StartsWith("\u0002011") && text[4] >= '1' && text[4] <= '8')
             {
-                string value = DongShinValues[text[4] - '0'];
-                Print("dongshin read " + text[4] + " " + value);
+                int code = text[4] - '0';
+                string value = DongShinValues[code].ToString(code == 1 || code == 8 ? "0" : "+0.0;-0.0", CultureInfo.InvariantCulture);
+                Print("dongshin read " + code + " " + value);
                 return Encoding.ASCII.GetBytes("\u0002" + value + "\r");
             }
             return null;

@@ -21,6 +21,12 @@ namespace AuroraChiller.Tests
             Assert.Equal(-6, chiller.GetLowTemp2());
             Assert.Equal(30, chiller.GetHighTemp1());
             Assert.Equal(35, chiller.GetHighTemp2());
+
+            chiller.SetCooling(false);
+            Assert.Equal(0, chiller.GetCoolingOnStatus());
+            chiller.SetCooling(true);
+            Assert.Equal(1, chiller.GetCoolingOnStatus());
+            Assert.Equal(1, chiller.GetCoolingOnStatus());
         }
     }
 }
