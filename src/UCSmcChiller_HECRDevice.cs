@@ -9,11 +9,19 @@ namespace AuroraChiller
     public partial class UCSmcChiller_HECRDevice : UserControl
     {
         /// <summary>
-        /// Holds no logic of its own. Its DataContext comes from wherever it is placed.
+        /// Loads its XAML; its DataContext, the view model, comes from UCChiller's template.
         /// </summary>
         public UCSmcChiller_HECRDevice()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Hands the new visibility to the view model, so it polls only while shown.
+        /// </summary>
+        private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            (DataContext as UCSmcChiller_HECRDeviceViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
     }
 }

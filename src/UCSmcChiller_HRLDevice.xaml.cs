@@ -20,11 +20,21 @@ namespace AuroraChiller
 
         #region Constructors
         /// <summary>
-        /// Empty panel; it only loads its XAML.
+        /// Loads its XAML; its DataContext, the view model, comes from UCChiller's template.
         /// </summary>
         public UCSmcChiller_HRLDevice()
         {
             InitializeComponent();
+        }
+        #endregion
+
+        #region Event
+        /// <summary>
+        /// Hands the new visibility to the view model, so it polls only while shown.
+        /// </summary>
+        private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            (DataContext as UCSmcChiller_HRLDeviceViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
         #endregion
     }

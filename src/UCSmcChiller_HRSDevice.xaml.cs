@@ -13,11 +13,19 @@ namespace AuroraChiller
     public partial class UCSmcChiller_HRSDevice : UserControl
     {
         /// <summary>
-        /// Device view with no content of its own.
+        /// Loads its XAML; its DataContext, the view model, comes from UCChiller's template.
         /// </summary>
         public UCSmcChiller_HRSDevice()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Hands the new visibility to the view model, so it polls only while shown.
+        /// </summary>
+        private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            (DataContext as UCSmcChiller_HRSDeviceViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
     }
 }
