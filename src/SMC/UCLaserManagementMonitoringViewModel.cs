@@ -150,12 +150,12 @@ namespace AuroraChiller.SMC
 
         private void OnMonitoring(object sender, EventArgs e)
         {
-            // The connection is checked only while the device is activated, and the result of
-            // IsConnected is discarded.
+            // While the device is activated, the row shows the days left before WATER_TIME_MAX
+            // since the last coolant change, in whole days as LastCoolantRemainTime counts them.
             if(this.Chiller.IsActivated)
             {
-                this.Chiller.IsConnected();
-                
+                int diffTimeLastCoolant = (int)(DateTime.Now - this._ChillerSetting.GetChillerCurrentValue(this.Chiller.DeviceNo).CHILLER_LAST_COOLANT_CHANGED).TotalDays;
+                this.LaserManagementList[0].CurrentValue = this._ChillerSetting.WATER_TIME_MAX - diffTimeLastCoolant;
             }
         }
 

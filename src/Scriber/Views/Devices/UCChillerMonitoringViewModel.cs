@@ -355,8 +355,8 @@ namespace Scriber.Views.Devices
 
         #region Private Fields
         /// <summary>
-        /// This timer is started and stopped by the visibility command, but no Tick handler is
-        /// attached in this class.
+        /// This timer is started and stopped by the visibility command; each tick runs
+        /// OnMonitoring.
         /// </summary>
         private readonly DispatcherTimer MonitorTimer;
         readonly SmcChiller _SmcChiller;
@@ -390,6 +390,7 @@ namespace Scriber.Views.Devices
 
             // 모니터 체크할때의 Timer 지정
             MonitorTimer = new DispatcherTimer();
+            MonitorTimer.Tick += OnMonitoring;
             // The timer ticks once per second. It runs on the UI thread, so its handlers may set
             // bound properties directly.
             MonitorTimer.Interval = TimeSpan.FromMilliseconds(1000); // 1sec
@@ -452,16 +453,94 @@ namespace Scriber.Views.Devices
         private void OnDeviceActiveChanged ()
         {
             // A deactivated device is always shown as stopped. An activated one is shown as
-            // running only while it reports a connection.
+            // running only while its driver reports a connection.
             if( _SmcChiller.IsActivated )
             {
                 // 장비가 연결되어있는지 체크
-                IsRunningChiller = _SmcChiller.IsConnected();         
+                IsRunningChiller = _SmcChiller.GetConnected();         
             }
             else
             {
                 IsRunningChiller = false;
             }
+        }
+
+        /// <summary>
+        /// Refreshes the activated, not simulated chiller as the device view models do and copies
+        /// the temperatures and alarm words of its model's items, then the remaining days.
+        /// </summary>
+        private void OnMonitoring(object sender, EventArgs e)
+        {
+            if (_SmcChiller.IsActivated && !_SmcChiller.IsSimul)
+            {
+                _SmcChiller._SmcChiller.UpdateMonitoringItems();
+                var items = _SmcChiller._SmcChiller.GetMonitoringItems();
+                int alarm1 = 0;
+                int alarm2 = 0;
+                if (items is SmcChiller_HRLMonitoringItems hrlItems)
+                {
+                    TargetTemperature = hrlItems.TargetTempCH1;
+                    CurrentTemperature = hrlItems.CurrentTempCH1;
+                    TemperatureStatus = hrlItems.TempStatus;
+                    alarm1 = hrlItems.AlamSt1;
+                    alarm2 = hrlItems.AlamSt2;
+                }
+                else if (items is SmcChiller_HECRMonitoringItems hecrItems)
+                {
+                    TargetTemperature = hecrItems.TargetTemp;
+                    CurrentTemperature = hecrItems.InternalTemp;
+                    alarm1 = hecrItems.AlamSt1;
+                    alarm2 = hecrItems.AlamSt2;
+                }
+                else if (items is SmcChiller_HRSMonitoringItems hrsItems)
+                {
+                    TargetTemperature = hrsItems.TargetTemp;
+                    CurrentTemperature = hrsItems.CurrentTemp;
+                    alarm1 = hrsItems.AlamSt1;
+                    alarm2 = hrsItems.AlamSt2;
+                }
+
+                // AlarmKStN is bit N-1 of alarm word K.
+                Alarm1St1 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.LOW_LEVEL_TANK);
+                Alarm1St2 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.OVER_TEMP1);
+                Alarm1St3 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.OVER_TEMP2);
+                Alarm1St4 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.OVER_TEMP3);
+                Alarm1St5 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.OVER_TEMP4);
+                Alarm1St6 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_PRESSURE1);
+                Alarm1St7 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_PUMP);
+                Alarm1St8 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_PRESSURE2);
+                Alarm1St9 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_PRESSURE3);
+                Alarm1St10 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_COMPRESSOR1);
+                Alarm1St11 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_COMPRESSOR2);
+                Alarm1St12 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.OVER_TEMP5);
+                Alarm1St13 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_COMPRESSOR3);
+                Alarm1St14 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_UNUSED1);
+                Alarm1St15 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_PRESSURE4);
+                Alarm1St16 = IsBitOn(alarm1, (int)eAlarmStatus1_Bit.ERR_PRESSURE5);
+                Alarm2St1 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_PRESSURE);
+                Alarm2St2 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.OVERLOAD);
+                Alarm2St3 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_COMM);
+                Alarm2St4 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_MEM);
+                Alarm2St5 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_DC);
+                Alarm2St6 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_SENSOR_TEMP1);
+                Alarm2St7 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_SENSOR_TEMP2);
+                Alarm2St8 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_SENSOR_COMPRESS1);
+                Alarm2St9 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_SENSOR_PRESSURE1);
+                Alarm2St10 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_SENSOR_PRESSURE2);
+                Alarm2St11 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_SENSOR_COMPRESS2);
+                Alarm2St12 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.MAINTENANCE_PUMP);
+                Alarm2St13 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.MAINTENANCE_MOTOR);
+                Alarm2St14 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.MAINTENANCE_COMPRESS);
+                Alarm2St15 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_SIGNAL1);
+                Alarm2St16 = IsBitOn(alarm2, (int)eAlarmStatus2_Bit.ERR_SIGNAL2);
+            }
+
+            SetFilterRemainDate();
+        }
+
+        private static bool IsBitOn(int word, int bit)
+        {
+            return (word & (1 << bit)) > 0;
         }
 
         // 유지보수 사용기간 표시
