@@ -15,15 +15,13 @@ namespace Aurora.View
         /// <summary>
         /// Stores the value and raises PropertyChanged, only when it differs from the field.
         /// </summary>
-        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        protected void SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
-            if (EqualityComparer<T>.Default.Equals(field, value))
+            if (!EqualityComparer<T>.Default.Equals(field, value))
             {
-                return false;
+                field = value;
+                NotifyPropertyChanged(propertyName);
             }
-            field = value;
-            NotifyPropertyChanged(propertyName);
-            return true;
         }
 
         protected void NotifyPropertyChanged(string propertyName)

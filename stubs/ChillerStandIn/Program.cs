@@ -15,17 +15,15 @@ namespace ChillerStandIn
                 Console.Error.WriteLine("usage: ChillerStandIn <port> [REG=VALUE ...]   (REG and VALUE in hex)");
                 return 2;
             }
-            using (var chiller = new StandInChiller(args[0]))
+            var chiller = new StandInChiller(args[0]);
+            for (int i = 1; i < args.Length; i++)
             {
-                for (int i = 1; i < args.Length; i++)
-                {
-                    string[] pair = args[i].Split('=');
-                    chiller.Registers[int.Parse(pair[0], NumberStyles.HexNumber)] = ushort.Parse(pair[1], NumberStyles.HexNumber);
-                }
-                chiller.Log = line => Console.WriteLine(line);
-                Console.WriteLine("stand-in chiller on " + args[0]);
-                Thread.Sleep(Timeout.Infinite);
+                string[] pair = args[i].Split('=');
+                chiller.Registers[int.Parse(pair[0], NumberStyles.HexNumber)] = ushort.Parse(pair[1], NumberStyles.HexNumber);
             }
+            chiller.Log = line => Console.WriteLine(line);
+            Console.WriteLine("stand-in chiller on " + args[0]);
+            Thread.Sleep(Timeout.Infinite);
             return 0;
         }
     }

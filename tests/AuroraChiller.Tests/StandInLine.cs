@@ -22,11 +22,7 @@ namespace AuroraChiller.Tests
         {
             Directory.CreateDirectory(_Dir);
             string standInPort = Path.Combine(_Dir, "standin");
-            _Socat = Process.Start(new ProcessStartInfo("socat",
-                $"pty,raw,echo=0,link={standInPort} pty,raw,echo=0,link={DevicePort}")
-            {
-                RedirectStandardError = true,
-            });
+            _Socat = Process.Start("socat", $"pty,raw,echo=0,link={standInPort} pty,raw,echo=0,link={DevicePort}");
             for (int i = 0; i < 100 && !(File.Exists(standInPort) && File.Exists(DevicePort)); i++)
             {
                 Thread.Sleep(50);
