@@ -11,10 +11,10 @@ namespace Aurora.Api.Devices
     public class SerialConnConfig : IConnConfig
     {
         public string PortName { get; set; }
-        public int BaudRate { get; set; } = 9600;
-        public Parity Parity { get; set; } = Parity.None;
-        public StopBits StopBits { get; set; } = StopBits.One;
-        public int DataBits { get; set; } = 8;
+        public int BaudRate { get; set; }
+        public Parity Parity { get; set; }
+        public StopBits StopBits { get; set; }
+        public int DataBits { get; set; }
     }
 
     public abstract class SerialPortDevice

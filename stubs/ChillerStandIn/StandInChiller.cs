@@ -29,12 +29,12 @@ namespace ChillerStandIn
         public ushort[] Registers { get; } = new ushort[65536];
 
         /// <summary>
-        /// SMC simple-protocol values by command ("LOC", "PV1", ...), sent as 4 integer digits
-        /// and 1 fraction digit.
+        /// SMC simple-protocol values by command ("LOC", the key-lock setting), sent as 4 integer
+        /// digits and 1 fraction digit.
         /// </summary>
         public Dictionary<string, double> SimpleValues { get; } = new Dictionary<string, double>
         {
-            { "LOC", 0 }, { "PV1", 0 }, { "SV1", 0 },
+            { "LOC", 0 },
         };
 
         /// <summary>
