@@ -133,40 +133,38 @@ namespace AuroraChiller
 
             lock (this.LockThis)
             {
+                //cmd code is 11 ~ 16 
+                byte[] bCmd = System.Text.Encoding.Default.GetBytes(cmd);
+                // The second digit check runs from '2' to '6', so "11" is turned away here and
+                // cooling on/off only goes through the bool overload.
+                if (bCmd[0] != BYTE_1 || bCmd[1] < '1' + 1 || '6' < bCmd[1]) return false;
+
+                // The magnitude is written as "00.0" and the sign goes in its own byte. For
+                // example, -5.25 gives "05.3" with '-'. At 100 or more the text grows to five
+                // characters, which the four-character field can't hold, so the set is refused.
+                byte[] data = System.Text.Encoding.Default.GetBytes(String.Format("{0:00.0}", Math.Abs(value)));
+                if (data.Length != 4) return false;
+
+                byte[] command = new byte[10];
+                //00. STX
+                command[0] = BYTE_STX;
+                //01. Address (0x31, 0x31)
+                command[1] = bCmd[0];
+                command[2] = bCmd[1];
+                //04. 0x35
+                command[3] = BYTE_5;
+                //05. code value + / -
+                command[4] = (value < 0) ? Convert.ToByte('-') : Convert.ToByte('+');
+                //06. 온도
+                command[5] = data[0];
+                command[6] = data[1];
+                command[7] = data[2];
+                command[8] = data[3];
+                //09. CR(carriage return)
+                command[9] = BYTE_CR;
+
+                return this.Write(command, 0);
             }
-
-            //cmd code is 11 ~ 16 
-            byte[] bCmd = System.Text.Encoding.Default.GetBytes(cmd);
-            // The second digit check runs from '2' to '6', so "11" is turned away here and cooling
-            // on/off only goes through the bool overload.
-            if (bCmd[0] != BYTE_1 || bCmd[1] < '1' + 1 || '6' < bCmd[1]) return false;
-
-            // The magnitude is written as "00.0" and the sign goes in its own byte. For example,
-            // -5.25 gives "05.3" with '-'. At 100 or more the text grows to five characters and
-            // only the first four are sent.
-            byte[] data = System.Text.Encoding.Default.GetBytes(String.Format("{0:00.0}", Math.Abs(value)));
-
-            byte[] command = new byte[10];
-            //00. STX
-            command[0] = BYTE_STX;
-            //01. Address (0x31, 0x31)
-            command[1] = bCmd[0];
-            command[2] = bCmd[1];
-            //04. 0x35
-            command[3] = BYTE_5;
-            //05. code value + / -
-            command[4] = (value < 0) ? Convert.ToByte('-') : Convert.ToByte('+');
-            //06. 온도
-            command[5] = data[0];
-            // This takes exactly four characters, so a value that formats shorter than "00.0"
-            // would throw here.
-            command[6] = data[1];
-            command[7] = data[2];
-            command[8] = data[3];
-            //09. CR(carriage return)
-            command[9] = BYTE_CR;
-
-            return this.Write(command, 0);
         }
 
         /// <summary>
@@ -343,9 +341,10 @@ namespace AuroraChiller
                 if (bStr.Length == 1) return true;
                 ++i;
                 // After a leading 0 the next character must be a digit or '.'. Either way it is
-                // skipped and not counted.
+                // skipped and counted, so a '.' after a padded "05" is not taken as the first.
                 if (bStr[i] != '.' && IsDigit(bStr[i]) == false) return false;
                 ++i;
+                ++cnt;
             }
 
             while (i < bStr.Length)

@@ -251,8 +251,7 @@ namespace AuroraChiller
                 if (Write(writeMsg))
                 {
                     byte[] readMsg = new byte[LENGTH_RESPONSE_MSG];
-                    // Waits for a frame bounded by STX/ETX into a 14-byte buffer. If Write fails,
-                    // the method still returns success with readData = 0.
+                    // Waits for a frame bounded by STX/ETX into a 14-byte buffer.
                     int recvByte = ReadMessage(readMsg, BYTE_STX, BYTE_ETX);
                     if (recvByte <= 0)
                     {
@@ -272,6 +271,10 @@ namespace AuroraChiller
                             readData = ExtractDoubleData(readMsg);
                         }
                     }
+                }
+                else
+                {
+                    return -1000000;
                 }
             }
 
@@ -313,6 +316,10 @@ namespace AuroraChiller
                             readData = ExtractIntData(readMsg);
                         }
                     }
+                }
+                else
+                {
+                    return -1000000;
                 }
             }
 
@@ -533,8 +540,8 @@ namespace AuroraChiller
 
         /// <summary>
         /// The whole update runs under LockThis. ReadRegister takes the same lock again, which
-        /// works because Monitor locks are re-entrant. Any exception is swallowed and reported as
-        /// success, so callers cannot tell that a refresh failed.
+        /// works because Monitor locks are re-entrant. A failed register read returns its error
+        /// code and an exception returns -1000000, leaving the status as it was.
         /// </summary>
         public int UpdateMonitoringItems()
         {
@@ -572,9 +579,11 @@ namespace AuroraChiller
                         if (IsSimul == true)
                             return ErrorCodeEnum.ERR_NOERROR;
 
-                        // The return code of ReadRegister is ignored. After a read failure the
-                        // temperature status is re-rated from the previous cached values.
-                        ReadRegister();
+                        int ret = ReadRegister();
+                        if (ret != ErrorCodeEnum.ERR_NOERROR)
+                        {
+                            return ret;
+                        }
 
                         MonitoringItems.WarningRange = _Config.WarningRange;
                         MonitoringItems.ErrorRange = _Config.ErrorRange;
@@ -585,7 +594,7 @@ namespace AuroraChiller
                 }
                 catch
                 {
-                    return ErrorCodeEnum.ERR_NOERROR;
+                    return -1000000;
                 }
             }
         }
@@ -633,9 +642,9 @@ namespace AuroraChiller
         /// </summary>
         private byte[] CreateReadRegisterMsg()
         {
-            // The slave address must format to exactly two digits (1..99), or the 12-character
-            // body shifts and the copies at 13 and 15 overwrite or truncate it.
-            string strMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + "0400300014";
+            // The slave address is one byte in two hex digits (1..99 gives "01".."63"), or the
+            // 12-character body shifts and the copies at 13 and 15 overwrite or truncate it.
+            string strMsg = _Config.SlaveAddress.ToString("X2") + "0400300014";
             byte[] writeMsg = new byte[LENGTH_READ_REGISTER_MSG];
             byte[] msg = HexStringToByteArray(strMsg);
             byte[] cmdBytes = Encoding.Default.GetBytes(strMsg);
@@ -797,6 +806,10 @@ namespace AuroraChiller
                             return -1000000;
                     }
                 }
+                else
+                {
+                    return -1000000;
+                }
             }
 
             return ErrorCodeEnum.ERR_NOERROR;
@@ -869,8 +882,8 @@ namespace AuroraChiller
         }
 
         /// <summary>
-        /// The result of SetControlMode is discarded, so this always reports success. The values
-        /// written are 1 = run, 0 = stop, and RequestTest uses 2.
+        /// Returns the result of SetControlMode. The values written are 1 = run, 0 = stop, and
+        /// RequestTest uses 2.
         /// </summary>
         public int SetRunStart(bool bStart)  //냉각 시작 / 정지
         {
@@ -881,13 +894,12 @@ namespace AuroraChiller
 
             if (bStart == true)
             {
-                SetControlMode(1);  // 정상 가동
+                return SetControlMode(1);  // 정상 가동
             }
             else
             {
-                SetControlMode(0);  // 가동 중지
+                return SetControlMode(0);  // 가동 중지
             }
-            return ErrorCodeEnum.ERR_NOERROR;
         }
         public int RequestTest()  //냉각 자기진단
         {
@@ -895,8 +907,7 @@ namespace AuroraChiller
             {
                 return ErrorCodeEnum.ERR_NOERROR;
             }
-            SetControlMode(2);    // 자기진단
-            return ErrorCodeEnum.ERR_NOERROR;
+            return SetControlMode(2);    // 자기진단
         }
 
         /// <summary>
@@ -957,6 +968,15 @@ namespace AuroraChiller
                         Log.E("ReadError", "WriteRegister");
                         return -1000000;
                     }
+                    // An exception reply carries the function code with 0x80 added.
+                    if (readMsg[3] != writeMsg[3] || readMsg[4] != writeMsg[4])
+                    {
+                        return -1000000;
+                    }
+                }
+                else
+                {
+                    return -1000000;
                 }
             }
 
@@ -1029,7 +1049,7 @@ namespace AuroraChiller
         /// </summary>
         private byte[] CreateWriteRegisterMsg(string Reg, string value, string Func)
         {
-            string strMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + Reg + Func + value;
+            string strMsg = _Config.SlaveAddress.ToString("X2") + Reg + Func + value;
             byte[] writeMsg = new byte[LENGTH_READ_REGISTER_MSG];
             byte[] msg = HexStringToByteArray(strMsg);
             byte[] cmdBytes = Encoding.Default.GetBytes(strMsg);

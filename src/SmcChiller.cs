@@ -105,13 +105,16 @@ namespace AuroraChiller
         }
 
         /// <summary>
-        /// The address check runs only after the port is open. A failure returns an error but
-        /// leaves the port open.
+        /// The address check runs only after the port is open. A failure closes the port again
+        /// and returns an error.
         /// </summary>
         private int Init()
         {
             if (!IsValidSlaveAddress(_Config.SlaveAddress))
+            {
+                _SmcChiller.PortClose();
                 return -1000000;
+            }
             if (base.IsSimul)
             {
                 SimulTargetTemp = 10;

@@ -124,8 +124,8 @@ namespace AuroraChiller
 
         bool IsValidSlaveAddress(int slaveAddress)
         {
-            // Modbus slave addresses used here are 1..99 so they always format as two decimal
-            // digits. The two digits are then read as hex by HexStringToByteArray.
+            // Modbus slave addresses used here are 1..99 so they always format as two hex digits,
+            // which HexStringToByteArray reads back as the address byte.
             return 1 <= slaveAddress && slaveAddress <= 99;
         }
 
@@ -184,7 +184,7 @@ namespace AuroraChiller
 
         private static string ConvertSlaveAddressIntToString(int address)
         {
-            return string.Format("{0:00}", address);
+            return string.Format("{0:X2}", address);
 
 
 
@@ -197,9 +197,7 @@ namespace AuroraChiller
                 if (IsSimul)
                     return Aurora.Api.Error.Success;
 
-                ReadRegister();
-
-                return Aurora.Api.Error.Success;
+                return ReadRegister();
             }
         }
 
@@ -373,6 +371,10 @@ namespace AuroraChiller
                     if (ParsingRegisterData(responseMsg) != true)
                         return Aurora.Api.Error.SMCChillerRegisterReadError;
                 }
+                else
+                {
+                    return Aurora.Api.Error.SerialPortWriteFail;
+                }
             }
 
             return Aurora.Api.Error.Success;
@@ -415,15 +417,13 @@ namespace AuroraChiller
 
             if (bStart)
             {
-                // Register 0x000C takes 1 to run and 0 to stop. The result of the write is not
-                // passed back to the caller.
-                SetControlMode(1);
-                return Aurora.Api.Error.Success;
+                // Register 0x000C takes 1 to run and 0 to stop. The result of the write is passed
+                // back to the caller.
+                return SetControlMode(1);
             }
             else
             {
-                SetControlMode(0);
-                return Aurora.Api.Error.Success;
+                return SetControlMode(0);
             }
         }
 
@@ -485,13 +485,19 @@ namespace AuroraChiller
                 if (Write(msgToSend))
                 {
                     byte[] responseMsg = new byte[LENGTH_RESPONSE_REGISTER_MSG];
-                    // The echoed reply is only checked for arrival. Its content is not compared to
-                    // the request.
+                    // The echoed reply is checked for arrival and for the request's function code,
+                    // which an exception reply carries with 0x80 added.
                     if (ReadMessage(responseMsg, (byte)':', BYTE_LF) <= 0)
                     {
                         Log.E("ReadError", "WriteRegister");
                         return Aurora.Api.Error.SMCChillerRegisterReadError;
                     }
+                    if (responseMsg[3] != msgToSend[3] || responseMsg[4] != msgToSend[4])
+                        return Aurora.Api.Error.SMCChillerRegisterReadError;
+                }
+                else
+                {
+                    return Aurora.Api.Error.SerialPortWriteFail;
                 }
             }
 

@@ -87,8 +87,7 @@ namespace AuroraChiller
         }
 
         /// <summary>
-        /// Addresses outside 1..99 fail here because the frame carries exactly two decimal digits
-        /// of address.
+        /// Addresses outside 1..99 fail here; the frame carries the address as two hex digits.
         /// </summary>
         private int Init()
         {
@@ -204,7 +203,7 @@ namespace AuroraChiller
         }
         /// <summary>
         /// Reads the block of status registers first, then the set temperature. If either read
-        /// fails it is only logged, and 0 is returned anyway.
+        /// fails, the error code of the first failed read is returned.
         /// </summary>
         public int UpdateMonitoringItems()
         {
@@ -212,9 +211,9 @@ namespace AuroraChiller
             {
                 if (base.IsSimul)
                     return 0;
-                ReadRegister();
-                ReadTargetTemp();
-                return 0;
+                int result = ReadRegister();
+                int targetResult = ReadTargetTemp();
+                return result != Err.NONE ? result : targetResult;
             }
         }
         public IMonitoringItems GetMonitoringItems()
@@ -230,7 +229,7 @@ namespace AuroraChiller
         /// </summary>
         private byte[] CreateReadRegisterMsg()
         {
-            var toSend = _Config.SlaveAddress.ToString("00") + "0300400007";
+            var toSend = _Config.SlaveAddress.ToString("X2") + "0300400007";
             byte[] message = new byte[LENGTH_READ_REGISTER_MSG];
 
             byte[] data = HexStringToByteArray(toSend);
@@ -250,7 +249,7 @@ namespace AuroraChiller
         /// </summary>
         private byte[] CreateReadTargetTempMsg()
         {
-            var toSend = _Config.SlaveAddress.ToString("00") + "0300510001";
+            var toSend = _Config.SlaveAddress.ToString("X2") + "0300510001";
             byte[] message = new byte[LENGTH_READ_REGISTER_MSG];
 
             byte[] data = HexStringToByteArray(toSend);
@@ -348,6 +347,10 @@ namespace AuroraChiller
                         return -1000000;
                     }
                 }
+                else
+                {
+                    return -1000000;
+                }
             }
             return Err.NONE;
         }
@@ -376,6 +379,10 @@ namespace AuroraChiller
                         return -1000000;
                     }
                 }
+                else
+                {
+                    return -1000000;
+                }
             }
             return Err.NONE;
         }
@@ -384,17 +391,15 @@ namespace AuroraChiller
         {
             if (base.IsSimul)
                 return 0;
-            // Control register value 1 starts cooling and 0 stops it. The write result is ignored
-            // and success is returned.
+            // Control register value 1 starts cooling and 0 stops it. The write result is
+            // returned.
             if (bStart)
             {
-                SetControlMode(1);
-                return (int)Err.NONE;
+                return SetControlMode(1);
             }
             else
             {
-                SetControlMode(0);
-                return (int)Err.NONE;
+                return SetControlMode(0);
             }
         }
         public int SetControlMode(int Value)
@@ -444,7 +449,8 @@ namespace AuroraChiller
             }
             lock (LockThis)
             {
-                // The reply is read to keep the line in step, but its content is not checked.
+                // The reply is read to keep the line in step; only its function code is checked,
+                // which an exception reply carries with 0x80 added.
                 var msg = CreateWriteRegisterMsg(Reg, value, Func);
                 // write request msg
                 if (base.Write(msg, 0))
@@ -456,13 +462,21 @@ namespace AuroraChiller
                         Log.E("ReadError", "WriteRegister");
                         return -1000000;
                     }
+                    if (responseMsg[3] != msg[3] || responseMsg[4] != msg[4])
+                    {
+                        return -1000000;
+                    }
+                }
+                else
+                {
+                    return -1000000;
                 }
             }
             return Err.NONE;
         }
         private byte[] CreateWriteRegisterMsg(string Reg, string value, string Func)
         {
-            var toSend = _Config.SlaveAddress.ToString("00") + Reg + Func + value;
+            var toSend = _Config.SlaveAddress.ToString("X2") + Reg + Func + value;
             // Fits only a 12-character payload (2 + 2 + 4 + 4). Longer values would overrun the
             // fixed offsets.
             byte[] message = new byte[LENGTH_READ_REGISTER_MSG];

@@ -29,6 +29,11 @@ namespace ChillerStandIn
         public ushort[] Registers { get; } = new ushort[65536];
 
         /// <summary>
+        /// The Modbus slave address it answers to.
+        /// </summary>
+        public byte Address { get; set; } = 1;
+
+        /// <summary>
         /// SMC simple-protocol values by command ("LOC", the key-lock setting), sent as 4 integer
         /// digits and 1 fraction digit.
         /// </summary>
@@ -148,7 +153,8 @@ namespace ChillerStandIn
         #region Modbus ASCII
         /// <summary>
         /// ':' SS FF RRRR VVVV LL CR LF. 03 and 04 read VVVV registers from RRRR, 06 writes VVVV
-        /// to RRRR and echoes the frame. A wrong length or LRC gets no answer.
+        /// to RRRR and echoes the frame. A wrong length or LRC, or another slave address, gets no
+        /// answer.
         /// </summary>
         private byte[] AnswerModbus(List<byte> frame)
         {
@@ -161,7 +167,7 @@ namespace ChillerStandIn
                 if (!byte.TryParse(text.Substring(1 + i * 2, 2), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out data[i]))
                     return null;
             }
-            if (Lrc(data, data.Length) != 0)
+            if (Lrc(data, data.Length) != 0 || data[0] != Address)
                 return null;
 
             int function = data[1];

@@ -54,6 +54,12 @@ namespace AuroraChiller.Tests
         }
 
         [Fact]
+        public void TemperatureThatDoesNotFitTheFieldIsRefused()
+        {
+            Assert.False(_Chiller.SetTargetTemp(123.4));
+        }
+
+        [Fact]
         public void CurrentTemperatureAndErrorAreRead()
         {
             _Line.Chiller.DongShinValues[7] = 21.4;

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using Xunit;
 
 namespace AuroraChiller.Tests
@@ -50,6 +51,14 @@ namespace AuroraChiller.Tests
         }
 
         [Fact]
+        public void NoReplyToThePollGivesTheErrorCode()
+        {
+            _Line.Chiller.NextReply = new byte[0];
+
+            Assert.Equal(-1000000, _Front._SmcChiller.UpdateMonitoringItems());
+        }
+
+        [Fact]
         public void SetTemperatureWritesHundredthsToItsRegister()
         {
             Assert.Equal(0, _Front._SmcChiller.SetTargetTemp(25.5));
@@ -64,6 +73,15 @@ namespace AuroraChiller.Tests
             Assert.Equal(1, _Line.Chiller.Registers[0x0050]);
             _Front._SmcChiller.SetRunStart(false);
             Assert.Equal(0, _Line.Chiller.Registers[0x0050]);
+        }
+
+        [Fact]
+        public void NoReplyOrAnExceptionReplyToAWriteGivesTheErrorCode()
+        {
+            _Line.Chiller.NextReply = new byte[0];
+            Assert.Equal(-1000000, _Front._SmcChiller.SetRunStart(true));
+            _Line.Chiller.NextReply = Encoding.ASCII.GetBytes(":01860376\r\n");
+            Assert.Equal(-1000000, _Front._SmcChiller.SetTargetTemp(25.5));
         }
     }
 }

@@ -77,7 +77,7 @@ namespace AuroraChiller.Tests
             _Line.Chiller.Registers[0x30] = 215;
             _Line.Chiller.NextReply = Encoding.ASCII.GetBytes(":010414" + new string('1', 40) + "00\r\n");
 
-            _Hrl.UpdateMonitoringItems();
+            Assert.Equal(-1000000, _Hrl.UpdateMonitoringItems());
 
             Assert.Equal(0, ((SmcChiller_HRLMonitoringItems)_Hrl.GetMonitoringItems()).CurrentTempCH1);
         }
@@ -101,6 +101,17 @@ namespace AuroraChiller.Tests
             Assert.Equal(2, _Line.Chiller.Registers[0x42]);
             _Front._SmcChiller.SetRunStart(false);
             Assert.Equal(0, _Line.Chiller.Registers[0x42]);
+        }
+
+        [Fact]
+        public void NoReplyOrAnExceptionReplyToAWriteGivesTheErrorCode()
+        {
+            _Line.Chiller.NextReply = new byte[0];
+            Assert.Equal(-1000000, _Front._SmcChiller.SetRunStart(true));
+            _Line.Chiller.NextReply = new byte[0];
+            Assert.Equal(-1000000, _Hrl.RequestTest());
+            _Line.Chiller.NextReply = Encoding.ASCII.GetBytes(":01860376\r\n");
+            Assert.Equal(-1000000, _Front._SmcChiller.SetTargetTemp("CH1", 25.3));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Aurora.Api;
 using Xunit;
 
 namespace AuroraChiller.Tests
@@ -51,7 +52,7 @@ namespace AuroraChiller.Tests
             _Line.Chiller.Registers[0x00] = 235;
             _Line.Chiller.NextReply = Encoding.ASCII.GetBytes(":010316" + new string('1', 44) + "00\r\n");
 
-            _Front._SmcChiller.UpdateMonitoringItems();
+            Assert.Equal(Error.SMCChillerRegisterReadError, _Front._SmcChiller.UpdateMonitoringItems());
 
             Assert.Equal(0, ((SmcChiller_HRSMonitoringItems)_Front._SmcChiller.GetMonitoringItems()).CurrentTemp);
         }
@@ -71,6 +72,15 @@ namespace AuroraChiller.Tests
             Assert.Equal(1, _Line.Chiller.Registers[0x000C]);
             _Front._SmcChiller.SetRunStart(false);
             Assert.Equal(0, _Line.Chiller.Registers[0x000C]);
+        }
+
+        [Fact]
+        public void NoReplyOrAnExceptionReplyToAWriteGivesTheErrorCode()
+        {
+            _Line.Chiller.NextReply = new byte[0];
+            Assert.Equal(Error.SMCChillerRegisterReadError, _Front._SmcChiller.SetRunStart(true));
+            _Line.Chiller.NextReply = Encoding.ASCII.GetBytes(":01860376\r\n");
+            Assert.Equal(Error.SMCChillerRegisterReadError, _Front._SmcChiller.SetTargetTemp(12.3));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Aurora.Api;
 using Aurora.Api.Devices;
 using Xunit;
@@ -44,6 +45,30 @@ namespace AuroraChiller.Tests
             Assert.Equal(-1000000, chiller.Activate(Config(_Line.DevicePort, eChillerType.HRS, slaveAddress)));
             Assert.False(chiller.IsActivated);
             chiller.Deactivate();
+        }
+
+        [Theory]
+        [InlineData(eChillerType.HRL)]
+        [InlineData(eChillerType.HECR)]
+        [InlineData(eChillerType.HRS)]
+        public void SlaveAddressGoesOutAsOneHexByte(eChillerType type)
+        {
+            var chiller = new SmcChiller("chiller");
+            Assert.Equal(0, chiller.Activate(Config(_Line.DevicePort, type, 10)));
+            var frames = new List<string>();
+            _Line.Chiller.Address = 10;
+            _Line.Chiller.Log = frames.Add;
+            try
+            {
+                Assert.Equal(0, chiller._SmcChiller.UpdateMonitoringItems());
+                Assert.NotEmpty(frames);
+            }
+            finally
+            {
+                _Line.Chiller.Address = 1;
+                _Line.Chiller.Log = null;
+                chiller.Deactivate();
+            }
         }
 
         [Fact]
