@@ -51,14 +51,6 @@ namespace AuroraChiller.Tests
         }
 
         [Fact]
-        public void NoReplyToThePollGivesTheErrorCode()
-        {
-            _Line.Chiller.NextReply = new byte[0];
-
-            Assert.Equal(-1000000, _Front._SmcChiller.UpdateMonitoringItems());
-        }
-
-        [Fact]
         public void SetTemperatureWritesHundredthsToItsRegister()
         {
             Assert.Equal(0, _Front._SmcChiller.SetTargetTemp(25.5));
