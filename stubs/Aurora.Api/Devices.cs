@@ -102,11 +102,6 @@ namespace Aurora.Api.Devices
             return _Port != null && _Port.IsOpen;
         }
 
-        public bool IsConnected()
-        {
-            return IsPortOpen();
-        }
-
         protected bool Write(byte[] data)
         {
             return Write(data, 0);
