@@ -1067,7 +1067,7 @@ namespace AuroraChiller
 
         private string CreateWriteRegisterMsgTest(string Reg, string value, string Func)
         {
-            string strMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + Reg + Func + value;
+            string strMsg = _Config.SlaveAddress.ToString("X2") + Reg + Func + value;
             byte[] writeMsg = new byte[LENGTH_READ_REGISTER_MSG];
             byte[] msg = HexStringToByteArray(strMsg);
             byte[] cmdBytes = Encoding.Default.GetBytes(strMsg);
