@@ -816,7 +816,7 @@ namespace AuroraChiller
         }
 
 
-        private bool ReadAllRequestStatus(string strReg, string strValue, string strFunc)
+        private bool ReadAllRequestStatus(string strFunc, string strValue, string strReg)
         {
             if (!IsPortOpen())
             {
@@ -826,7 +826,7 @@ namespace AuroraChiller
 
             lock (LockThis)
             {
-                byte[] writeMsg = CreateWriteRegisterMsg(strReg, strValue, strFunc);
+                byte[] writeMsg = CreateWriteRegisterMsg(strFunc, strValue, strReg);
 
                 if (Write(writeMsg))
                 {
@@ -859,11 +859,11 @@ namespace AuroraChiller
                 return ErrorCodeEnum.ERR_NOERROR;
             }
 
-            string strReg = "06";
+            string strFunc = "06";
             string strValue = iValue.ToString("X4");
-            string strFunc = "0042";
+            string strReg = "0042";
 
-            return WriteRegister(strReg, strValue, strFunc);
+            return WriteRegister(strFunc, strValue, strReg);
         }
 
 
@@ -874,11 +874,11 @@ namespace AuroraChiller
                 return false;
             }
 
-            string strReg = "04";
+            string strFunc = "04";
             string strValue = bitValue;
-            string strFunc = "0042";
+            string strReg = "0042";
 
-            return ReadAllRequestStatus(strReg, strValue, strFunc);
+            return ReadAllRequestStatus(strFunc, strValue, strReg);
         }
 
         /// <summary>
@@ -941,13 +941,10 @@ namespace AuroraChiller
             if (Channel == "CH2")
                 strReg = "0041";
 
-            // Arguments go in as (strFunc, strValue, strReg) while WriteRegister takes (Reg,
-            // value, Func). The frame is built as address + first + third + second, so it reads
-            // address, 06, register 0040/0041, value.
             return WriteRegister(strFunc, strValue, strReg);
         }
 
-        private int WriteRegister(string Reg, string value, string Func)
+        private int WriteRegister(string Func, string value, string Reg)
         {
             if (!IsPortOpen())
             {
@@ -957,7 +954,7 @@ namespace AuroraChiller
 
             lock (LockThis)
             {
-                byte[] writeMsg = CreateWriteRegisterMsg(Reg, value, Func);
+                byte[] writeMsg = CreateWriteRegisterMsg(Func, value, Reg);
 
                 if (Write(writeMsg))
                 {
@@ -983,7 +980,7 @@ namespace AuroraChiller
             return ErrorCodeEnum.ERR_NOERROR;
         }
 
-        private int WriteRegisterTest(string Reg, string value, string Func)
+        private int WriteRegisterTest(string Func, string value, string Reg)
         {
             if (!IsPortOpen())
             {
@@ -993,7 +990,7 @@ namespace AuroraChiller
 
             lock (LockThis)
             {
-                string strMsg = CreateWriteRegisterMsgTest(Reg, value, Func);
+                string strMsg = CreateWriteRegisterMsgTest(Func, value, Reg);
 
                 if (Write(strMsg))
                 {
@@ -1010,7 +1007,7 @@ namespace AuroraChiller
             return ErrorCodeEnum.ERR_NOERROR;
         }
 
-        private int WriteRequestRegister(string Reg, string value, string Func)
+        private int WriteRequestRegister(string Func, string value, string Reg)
         {
             if (!IsPortOpen())
             {
@@ -1020,7 +1017,7 @@ namespace AuroraChiller
 
             lock (LockThis)
             {
-                byte[] writeMsg = CreateWriteRegisterMsg(Reg, value, Func);
+                byte[] writeMsg = CreateWriteRegisterMsg(Func, value, Reg);
 
                 if (Write(writeMsg))
                 {
@@ -1043,13 +1040,13 @@ namespace AuroraChiller
         }
 
         /// <summary>
-        /// The same 17-byte layout as the read frame. Address + Reg (the function code) + Func
-        /// (the register) + value must total 12 hex characters, so Func and value must be 4
+        /// The same 17-byte layout as the read frame. Address + Func (the function code) + Reg
+        /// (the register) + value must total 12 hex characters, so Reg and value must be 4
         /// characters each.
         /// </summary>
-        private byte[] CreateWriteRegisterMsg(string Reg, string value, string Func)
+        private byte[] CreateWriteRegisterMsg(string Func, string value, string Reg)
         {
-            string strMsg = _Config.SlaveAddress.ToString("X2") + Reg + Func + value;
+            string strMsg = _Config.SlaveAddress.ToString("X2") + Func + Reg + value;
             byte[] writeMsg = new byte[LENGTH_READ_REGISTER_MSG];
             byte[] msg = HexStringToByteArray(strMsg);
             byte[] cmdBytes = Encoding.Default.GetBytes(strMsg);
@@ -1065,9 +1062,9 @@ namespace AuroraChiller
             return writeMsg;
         }
 
-        private string CreateWriteRegisterMsgTest(string Reg, string value, string Func)
+        private string CreateWriteRegisterMsgTest(string Func, string value, string Reg)
         {
-            string strMsg = _Config.SlaveAddress.ToString("X2") + Reg + Func + value;
+            string strMsg = _Config.SlaveAddress.ToString("X2") + Func + Reg + value;
             byte[] writeMsg = new byte[LENGTH_READ_REGISTER_MSG];
             byte[] msg = HexStringToByteArray(strMsg);
             byte[] cmdBytes = Encoding.Default.GetBytes(strMsg);
@@ -1100,8 +1097,8 @@ namespace AuroraChiller
             // The final "& 0xff" is required: after the ~ the value is promoted to int, and a sum
             // whose low byte is 0 would give 0x100 before masking. Masking makes that case come
             // out as LRC 0x00.
-            byte two = (byte)(~((byte)(sum & 0xFF)) + 1 & 0xff);
-            string str = two.ToString("X2");
+            byte lrc = (byte)(~((byte)(sum & 0xFF)) + 1 & 0xff);
+            string str = lrc.ToString("X2");
             // The LRC is sent as two ASCII hex characters in upper case, not as a raw byte, so it
             // fills two frame positions.
             byte[] lrcBytes ={ (byte)(str[0]), (byte)(str[1]) };

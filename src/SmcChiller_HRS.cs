@@ -432,13 +432,13 @@ namespace AuroraChiller
             if (IsSimul)
                 return Aurora.Api.Error.Success;
 
-            string rValue = "";
+            string reg = "";
 
             string func = "06";
             string value = Value.ToString("X4");
-            rValue = "000C";
+            reg = "000C";
 
-            return WriteRegister(func, value, rValue);
+            return WriteRegister(func, value, reg);
         }
 
         public int SetTargetTemp(string channel, double value)
@@ -453,24 +453,20 @@ namespace AuroraChiller
                 return Aurora.Api.Error.Success;
             }
 
-            string rValue = "";
+            string reg = "";
 
             // Converts to tenths and truncates toward zero, so 12.34 becomes 123 = "007B". A
             // negative value produces an 8-digit two's-complement hex string, which would overflow
             // the fixed frame.
             int setTemp = (int)(value * 10);
             string func = "06";
-            string reg = setTemp.ToString("X4");
-            rValue = "000B";
+            string data = setTemp.ToString("X4");
+            reg = "000B";
 
-
-            // WriteRegister's parameters are named (Reg, value, Func) but are called as (function,
-            // data, register). The message is built as address + first + third + second, so the
-            // frame reads addr, 06, register, data.
-            return WriteRegister(func, reg, rValue);
+            return WriteRegister(func, data, reg);
         }
 
-        private int WriteRegister(string Reg, string value, string Func)
+        private int WriteRegister(string Func, string value, string Reg)
         {
             if (!IsPortOpen())
             {
@@ -480,7 +476,7 @@ namespace AuroraChiller
 
             lock (LockThis)
             {
-                byte[] msgToSend = CreateWriteRegisterMsg(Reg, value, Func);
+                byte[] msgToSend = CreateWriteRegisterMsg(Func, value, Reg);
 
                 if (Write(msgToSend))
                 {
@@ -504,11 +500,11 @@ namespace AuroraChiller
             return Aurora.Api.Error.Success;
         }
 
-        private byte[] CreateWriteRegisterMsg(string Reg, string value, string Func)
+        private byte[] CreateWriteRegisterMsg(string Func, string value, string Reg)
         {
             // Must total 12 hex chars (2 address + 2 function + 4 register + 4 data) to fit the
             // 17-byte frame. A longer value throws in Array.Copy.
-            string asciiMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + Reg + Func + value;
+            string asciiMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + Func + Reg + value;
             byte[] msgToSend = new byte[17];
 
             byte[] byteMsg = HexStringToByteArray(asciiMsg);

@@ -29,12 +29,12 @@ namespace AuroraChiller
         public UCChillerViewModel(IAuroraEnvironment aurora, string deviceId)
         {
 
-            SmcChiller ISmcChiller = aurora.DeviceManager[deviceId] as SmcChiller;
+            SmcChiller smcChiller = aurora.DeviceManager[deviceId] as SmcChiller;
             // An unknown device, a device that is not a SmcChiller, or one with no config leaves
             // SelectedViewModel null, so nothing is shown.
-            if (ISmcChiller == null || ISmcChiller._Config == null) return;
+            if (smcChiller == null || smcChiller._Config == null) return;
 
-            switch (ISmcChiller._Config.Type)
+            switch (smcChiller._Config.Type)
             {
                 case eChillerType.HRL:
                     SelectedViewModel = new UCSmcChiller_HRLDeviceViewModel(aurora, deviceId);

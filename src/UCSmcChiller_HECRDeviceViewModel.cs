@@ -74,7 +74,7 @@ namespace AuroraChiller
         #region '사용 디바이스 선언
 
         readonly IDeviceManager _deviceManager;
-        readonly SmcChiller _ISmcChiller;
+        readonly SmcChiller _SmcChiller;
         readonly SmcChillerConfig _Config;
         #endregion
 
@@ -96,8 +96,8 @@ namespace AuroraChiller
             this._deviceManager = aurora.DeviceManager;
             // The cast yields null if the id names a different device type, and the next line
             // would then throw, so the id must belong to an SmcChiller.
-            this._ISmcChiller = this._deviceManager[deviceId] as SmcChiller;
-            this._Config = this._deviceManager.GetDeviceConfig(this._ISmcChiller.DeviceId) as SmcChillerConfig;
+            this._SmcChiller = this._deviceManager[deviceId] as SmcChiller;
+            this._Config = this._deviceManager.GetDeviceConfig(this._SmcChiller.DeviceId) as SmcChillerConfig;
 
             this.CMD_VisibleChanged = new DelegateCommand(this.VisibleChanged); 
             this.CMD_ChillerChangeTemp = new DelegateCommand(this.ChillerChangeTemp);
@@ -124,15 +124,15 @@ namespace AuroraChiller
         {
             // Simulated or inactive devices are skipped, and every displayed value keeps its last
             // reading instead of being cleared.
-            if (this._ISmcChiller.IsSimul || !this._ISmcChiller.IsActivated)
+            if (this._SmcChiller.IsSimul || !this._SmcChiller.IsActivated)
                 return;
 
             // The refresh must come before GetMonitoringItems, or the screen shows the previous
             // snapshot.
-            this._ISmcChiller._SmcChiller.UpdateMonitoringItems();
+            this._SmcChiller._SmcChiller.UpdateMonitoringItems();
             // The result is cast to the HECR item type; any other item type gives null and the
             // next line throws inside the timer tick.
-            var tempMonitoringItems = this._ISmcChiller._SmcChiller.GetMonitoringItems() as SmcChiller_HECRMonitoringItems;
+            var tempMonitoringItems = this._SmcChiller._SmcChiller.GetMonitoringItems() as SmcChiller_HECRMonitoringItems;
             this.InternalTemp = tempMonitoringItems.InternalTemp;
             this.ExternalTemp = tempMonitoringItems.ExternalTemp;
             this.AverageTemp = tempMonitoringItems.AverageTemp;
@@ -190,7 +190,7 @@ namespace AuroraChiller
         /// </summary>
         private void ChillerChangeTemp(object obj)
         {
-            this._ISmcChiller._SmcChiller.SetTargetTemp(this.ChillerSetTemp);
+            this._SmcChiller._SmcChiller.SetTargetTemp(this.ChillerSetTemp);
         }
 
         /// <summary>
@@ -198,11 +198,11 @@ namespace AuroraChiller
         /// </summary>
         private void ChillerOn(object obj)
         {
-            this._ISmcChiller._SmcChiller.SetRunStart(true);
+            this._SmcChiller._SmcChiller.SetRunStart(true);
         }
         private void ChillerOff(object obj)
         {
-            this._ISmcChiller._SmcChiller.SetRunStart(false);
+            this._SmcChiller._SmcChiller.SetRunStart(false);
         }
 
     }

@@ -607,7 +607,7 @@ namespace AuroraChiller
         }
 
         readonly IDeviceManager _deviceManager;
-        readonly SmcChiller _ISmcChiller;
+        readonly SmcChiller _SmcChiller;
         readonly SmcChillerConfig _Config;
         /// <summary>
         /// Holds the channel label sent by the view. It is null only until the constructor
@@ -646,8 +646,8 @@ namespace AuroraChiller
             // The "as" cast gives null when the id maps to a different device type. The next line
             // then throws a NullReferenceException, so the panel can only be built for an
             // SmcChiller.
-            _ISmcChiller = _deviceManager[deviceId] as SmcChiller;
-            _Config = _deviceManager.GetDeviceConfig(_ISmcChiller.DeviceId) as SmcChillerConfig;
+            _SmcChiller = _deviceManager[deviceId] as SmcChiller;
+            _Config = _deviceManager.GetDeviceConfig(_SmcChiller.DeviceId) as SmcChillerConfig;
             CMD_VisibleChanged = new DelegateCommand(VisibleChanged);
             CMD_ChillerChangeTemp = new DelegateCommand(ChillerChangeTemp);
             CMD_ChillerOn = new DelegateCommand(ChillerOn);            
@@ -670,15 +670,15 @@ namespace AuroraChiller
         {
             // Polling is skipped while the device runs in simulation or is not activated, so every
             // bound value keeps whatever it last held rather than being reset.
-            if (_ISmcChiller.IsSimul || !_ISmcChiller.IsActivated)
+            if (_SmcChiller.IsSimul || !_SmcChiller.IsActivated)
                 return;
 
             // The refresh must come before the read, or this tick shows the items fetched on the
             // previous tick, one second old.
-            _ISmcChiller._SmcChiller.UpdateMonitoringItems();
+            _SmcChiller._SmcChiller.UpdateMonitoringItems();
             // The "as" cast gives null if the driver returns some other monitoring type, and the
             // first member access below would then throw inside the timer tick.
-            SmcChiller_HRLMonitoringItems MonitorItems = _ISmcChiller._SmcChiller.GetMonitoringItems() as SmcChiller_HRLMonitoringItems;
+            SmcChiller_HRLMonitoringItems MonitorItems = _SmcChiller._SmcChiller.GetMonitoringItems() as SmcChiller_HRLMonitoringItems;
 
             // Only "CH1" and "CH2" select a channel. Any other string leaves CurrentTemp and
             // SettingTemp at the values of the channel shown before, while the flags below still
@@ -786,18 +786,18 @@ namespace AuroraChiller
         {
             // Sends the value the operator typed to the selected channel. The displayed
             // SettingTemp is only updated when a later poll reads it back.
-            _ISmcChiller._SmcChiller.SetTargetTemp(CurrentChannel, ChillerSetTemp);
+            _SmcChiller._SmcChiller.SetTargetTemp(CurrentChannel, ChillerSetTemp);
         }
 
         private void ChillerOn(object obj)
         {
             // Run and stop act on the whole unit, not on the selected channel.
-            _ISmcChiller._SmcChiller.SetRunStart(true);
+            _SmcChiller._SmcChiller.SetRunStart(true);
         }
 
         private void ChillerOff(object obj)
         {
-            _ISmcChiller._SmcChiller.SetRunStart(false);
+            _SmcChiller._SmcChiller.SetRunStart(false);
         }
 
         private void ChannelChanged(object obj)

@@ -335,7 +335,7 @@ namespace AuroraChiller
         public ICommand CMD_ChillerOff { get; }
 
         private readonly IDeviceManager _deviceManager = null;
-        private readonly SmcChiller _ISmcChiller = null;
+        private readonly SmcChiller _SmcChiller = null;
 
         private readonly SmcChillerConfig _Config = null;
 
@@ -344,18 +344,18 @@ namespace AuroraChiller
         public ICommand CMD_VisibleChanged { get; }
 
         /// <summary>
-        /// deviceId must name a SmcChiller in the device manager. Otherwise _ISmcChiller is null
+        /// deviceId must name a SmcChiller in the device manager. Otherwise _SmcChiller is null
         /// and the GetDeviceConfig call below throws.
         /// </summary>
         public UCSmcChiller_HRSDeviceViewModel(IAuroraEnvironment aurora, string deviceId)
         {
             this._deviceManager = aurora.DeviceManager;
 
-            this._ISmcChiller = this._deviceManager[deviceId] as SmcChiller;
+            this._SmcChiller = this._deviceManager[deviceId] as SmcChiller;
 
             // _Config is read through the device's own DeviceId. The same device manager lookup is
             // used in UCChillerViewModel.
-            this._Config = this._deviceManager.GetDeviceConfig(_ISmcChiller.DeviceId) as SmcChillerConfig;
+            this._Config = this._deviceManager.GetDeviceConfig(_SmcChiller.DeviceId) as SmcChillerConfig;
 
             #region Command
             CMD_VisibleChanged = new DelegateCommand(VisibleChanged);
@@ -390,17 +390,17 @@ namespace AuroraChiller
         {
             // In simulation, or while the device is not activated, nothing is read. Every property
             // keeps its last value, so the panel holds stale readings instead of clearing them.
-            if (_ISmcChiller.IsSimul == true || _ISmcChiller.IsActivated == false)
+            if (_SmcChiller.IsSimul == true || _SmcChiller.IsActivated == false)
                 return;
 
             // The update call comes before GetMonitoringItems so this tick reads fresh data. Since
             // this runs on the UI thread, a slow device read blocks the UI for as long as it
             // takes.
-            _ISmcChiller._SmcChiller.UpdateMonitoringItems();
+            _SmcChiller._SmcChiller.UpdateMonitoringItems();
 
             // The "as" cast gives null if the device returns another items type. The next line
             // would then throw inside the timer tick.
-            SmcChiller_HRSMonitoringItems monitorItem = _ISmcChiller._SmcChiller.GetMonitoringItems() as SmcChiller_HRSMonitoringItems;
+            SmcChiller_HRSMonitoringItems monitorItem = _SmcChiller._SmcChiller.GetMonitoringItems() as SmcChiller_HRSMonitoringItems;
             CurrentTemp = monitorItem.CurrentTemp;
             SettingTemp = (double)(monitorItem.TargetTemp);
 
@@ -478,7 +478,7 @@ namespace AuroraChiller
         /// </summary>
         private void ChillerChangeTemp(object obj)
         {
-            _ISmcChiller._SmcChiller.SetTargetTemp(ChillerSetTemp);
+            _SmcChiller._SmcChiller.SetTargetTemp(ChillerSetTemp);
         }
 
         /// <summary>
@@ -487,12 +487,12 @@ namespace AuroraChiller
         /// </summary>
         private void ChillerOn(object obj)
         {
-            _ISmcChiller._SmcChiller.SetRunStart(true);
+            _SmcChiller._SmcChiller.SetRunStart(true);
         }
 
         private void ChillerOff(object obj)
         {
-            _ISmcChiller._SmcChiller.SetRunStart(false);
+            _SmcChiller._SmcChiller.SetRunStart(false);
         }
     }
 }

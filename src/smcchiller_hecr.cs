@@ -440,7 +440,7 @@ namespace AuroraChiller
             }
         }
        
-        private int WriteRegister(string Reg, string value, string Func)
+        private int WriteRegister(string Func, string value, string Reg)
         {
             if (!IsPortOpen())
             {
@@ -451,7 +451,7 @@ namespace AuroraChiller
             {
                 // The reply is read to keep the line in step; only its function code is checked,
                 // which an exception reply carries with 0x80 added.
-                var msg = CreateWriteRegisterMsg(Reg, value, Func);
+                var msg = CreateWriteRegisterMsg(Func, value, Reg);
                 // write request msg
                 if (base.Write(msg, 0))
                 {
@@ -474,9 +474,9 @@ namespace AuroraChiller
             }
             return Err.NONE;
         }
-        private byte[] CreateWriteRegisterMsg(string Reg, string value, string Func)
+        private byte[] CreateWriteRegisterMsg(string Func, string value, string Reg)
         {
-            var toSend = _Config.SlaveAddress.ToString("X2") + Reg + Func + value;
+            var toSend = _Config.SlaveAddress.ToString("X2") + Func + Reg + value;
             // Fits only a 12-character payload (2 + 2 + 4 + 4). Longer values would overrun the
             // fixed offsets.
             byte[] message = new byte[LENGTH_READ_REGISTER_MSG];
