@@ -137,7 +137,7 @@ namespace AuroraChiller
                 byte[] bCmd = System.Text.Encoding.Default.GetBytes(cmd);
                 // The second digit check runs from '2' to '6', so "11" is turned away here and
                 // cooling on/off only goes through the bool overload.
-                if (bCmd[0] != BYTE_1 || bCmd[1] < '1' + 1 || '6' < bCmd[1]) return false;
+                if (bCmd[0] != BYTE_1 || bCmd[1] < '2' || '6' < bCmd[1]) return false;
 
                 // The magnitude is written as "00.0" and the sign goes in its own byte. For
                 // example, -5.25 gives "05.3" with '-'. At 100 or more the text grows to five

@@ -41,7 +41,7 @@ namespace AuroraChiller
         public const byte LENGTH_DATA = 4;
 
         public const byte LENGTH_READ_REGISTER_MSG = 17;
-        public const byte LENGTH_RESPONSE_REGISTER_MSG = (byte)255;
+        public const byte LENGTH_RESPONSE_REGISTER_MSG = 255;
 
         #endregion SMC 프로토콜 상수 정의
 
@@ -86,8 +86,7 @@ namespace AuroraChiller
 
         public int PortClose()
         {
-            int ret = Close();
-            return ret;
+            return Close();
         }
 
         /// <summary>
@@ -477,7 +476,7 @@ namespace AuroraChiller
         {
             // The ASCII digit after NAK maps to ChillerErrorCode ('0' gives 0). A non-digit byte
             // gives an undefined enum value.
-            return (ChillerErrorCode)(msg[4] - 0x30);
+            return (ChillerErrorCode)(msg[4] - BYTE_0);
         }
 
         private string ExtractCmd(byte[] msg)
@@ -655,7 +654,6 @@ namespace AuroraChiller
             Array.Copy(LRCBytes, 0, writeMsg, 13, LRCBytes.Length);
             writeMsg[15] = (byte)'\r';
             writeMsg[16] = (byte)'\n';
-            string tmp = Encoding.Default.GetString(writeMsg);
 
             return writeMsg;
         }
@@ -679,8 +677,8 @@ namespace AuroraChiller
             writeMsg[12] = 0x30;
             writeMsg[13] = 0x46;
             writeMsg[14] = 0x31;
-            writeMsg[15] = 0x0D;
-            writeMsg[16] = 0x0A;
+            writeMsg[15] = BYTE_CR;
+            writeMsg[16] = BYTE_LF;
 
             return writeMsg;
         }
@@ -701,10 +699,10 @@ namespace AuroraChiller
                     // Register values are in tenths of a degree. Example: "00FA" = 250 gives 25.0.
                     // They are parsed as non-negative hex, so a reading below zero comes out near
                     // 6553.x rather than negative.
-                    MonitoringItems.CurrentTempCH1 = nMsgHex / (double)10.0;
+                    MonitoringItems.CurrentTempCH1 = nMsgHex / 10.0;
 
                     nMsgHex = int.Parse(strTmp.Substring(11, 4), System.Globalization.NumberStyles.HexNumber);
-                    MonitoringItems.CurrentTempCH2 = nMsgHex / (double)10.0;
+                    MonitoringItems.CurrentTempCH2 = nMsgHex / 10.0;
 
                     nMsgHex = int.Parse(strTmp.Substring(15, 4), System.Globalization.NumberStyles.HexNumber);
 
@@ -737,10 +735,10 @@ namespace AuroraChiller
                     MonitoringItems.AlamSt3 = nMsgHex;
 
                     nMsgHex = int.Parse(strTmp.Substring(71, 4), System.Globalization.NumberStyles.HexNumber);
-                    MonitoringItems.TargetTempCH1 = nMsgHex / (double)10.0;
+                    MonitoringItems.TargetTempCH1 = nMsgHex / 10.0;
 
                     nMsgHex = int.Parse(strTmp.Substring(75, 4), System.Globalization.NumberStyles.HexNumber);
-                    MonitoringItems.TargetTempCH2 = nMsgHex / (double)10.0;
+                    MonitoringItems.TargetTempCH2 = nMsgHex / 10.0;
 
                     strTmp.Substring(79, 4);    //53, 55 : 예비
                     strTmp.Substring(83, 4);
@@ -794,7 +792,7 @@ namespace AuroraChiller
                 if (Write(writeMsg))
                 {
                     byte[] readMsg = new byte[LENGTH_RESPONSE_REGISTER_MSG];
-                    int recvByte = ReadMessage(readMsg, (byte)':', (byte)0x0a);
+                    int recvByte = ReadMessage(readMsg, (byte)':', BYTE_LF);
                     if (recvByte <= 0)
                     {
                         Log.E("ReadError", "ReadRegister");
@@ -831,7 +829,7 @@ namespace AuroraChiller
                 if (Write(writeMsg))
                 {
                     byte[] readMsg = new byte[LENGTH_RESPONSE_REGISTER_MSG];
-                    int recvByte = ReadMessage(readMsg, (byte)':', (byte)0x0a);
+                    int recvByte = ReadMessage(readMsg, (byte)':', BYTE_LF);
                     if (recvByte <= 0)
                     {
                         Log.E("ReadError", "ReadAllRequestStatus");
@@ -959,7 +957,7 @@ namespace AuroraChiller
                 if (Write(writeMsg))
                 {
                     byte[] readMsg = new byte[LENGTH_RESPONSE_REGISTER_MSG];
-                    int recvByte = ReadMessage(readMsg, (byte)':', (byte)0x0a);
+                    int recvByte = ReadMessage(readMsg, (byte)':', BYTE_LF);
                     if (recvByte <= 0)
                     {
                         Log.E("ReadError", "WriteRegister");
@@ -995,7 +993,7 @@ namespace AuroraChiller
                 if (Write(strMsg))
                 {
                     byte[] readMsg = new byte[LENGTH_RESPONSE_REGISTER_MSG];
-                    int recvByte = ReadMessage(readMsg, (byte)':', (byte)0x0a);
+                    int recvByte = ReadMessage(readMsg, (byte)':', BYTE_LF);
                     if (recvByte <= 0)
                     {
                         Log.E("ReadError", "WriteRegisterTest");
@@ -1022,7 +1020,7 @@ namespace AuroraChiller
                 if (Write(writeMsg))
                 {
                     byte[] readMsg = new byte[LENGTH_RESPONSE_REGISTER_MSG];
-                    int recvByte = ReadMessage(readMsg, (byte)':', (byte)0x0a);
+                    int recvByte = ReadMessage(readMsg, (byte)':', BYTE_LF);
                     if (recvByte <= 0)
                     {
                         Log.E("ReadError", "WriteRequestRegister");
@@ -1057,7 +1055,6 @@ namespace AuroraChiller
             Array.Copy(LRCBytes, 0, writeMsg, 13, LRCBytes.Length);
             writeMsg[15] = (byte)'\r';
             writeMsg[16] = (byte)'\n';
-            string tmp = Encoding.Default.GetString(writeMsg);
 
             return writeMsg;
         }
@@ -1101,8 +1098,7 @@ namespace AuroraChiller
             string str = lrc.ToString("X2");
             // The LRC is sent as two ASCII hex characters in upper case, not as a raw byte, so it
             // fills two frame positions.
-            byte[] lrcBytes ={ (byte)(str[0]), (byte)(str[1]) };
-            return lrcBytes;
+            return new byte[] { (byte)str[0], (byte)str[1] };
         }
 
         /// <summary>

@@ -120,7 +120,7 @@ namespace AuroraChiller
                 SimulTargetTemp = 10;
                 return 0;
             }
-            return (int)Err.NONE;
+            return Err.NONE;
         }
         /// <summary>
         /// The error is logged twice: here and inside the driver.

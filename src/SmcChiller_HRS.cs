@@ -215,7 +215,7 @@ namespace AuroraChiller
             // Function 03 reading 0x0011 (17) registers starting at 0000. The frame is ':' + 12
             // ASCII chars + 2 LRC chars + CR LF = 17 bytes, which is why the LRC goes at index 13.
             string asciiMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + "030000" + "0011";
-            byte[] msgToSend = new byte[17];
+            byte[] msgToSend = new byte[LENGTH_READ_REGISTER_MSG];
 
             // The LRC is computed over the binary value of the hex pairs, not over the ASCII
             // characters that are sent.
@@ -226,11 +226,8 @@ namespace AuroraChiller
             msgToSend[0] = (byte)':';
             Array.Copy(bytes, 0, msgToSend, 1, bytes.Length);
             Array.Copy(lrc, 0, msgToSend, 13, lrc.Length);
-            msgToSend[15] = 13;  //'\r' 
-            msgToSend[16] = 10;  //'\n' 
-
-
-            string point = System.Text.Encoding.Default.GetString(msgToSend);
+            msgToSend[15] = BYTE_CR;
+            msgToSend[16] = BYTE_LF;
 
             return msgToSend;
         }
@@ -240,7 +237,7 @@ namespace AuroraChiller
             // Reads one register at 0x0051. The layout is the same fixed 17-byte frame as the
             // block read.
             string asciiMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + "030051" + "0001";
-            byte[] msgToSend = new byte[17];
+            byte[] msgToSend = new byte[LENGTH_READ_REGISTER_MSG];
 
             byte[] byteMsg = HexStringToByteArray(asciiMsg);
             byte[] bytes = System.Text.Encoding.Default.GetBytes(asciiMsg);
@@ -249,11 +246,8 @@ namespace AuroraChiller
             msgToSend[0] = (byte)':';
             Array.Copy(bytes, 0, msgToSend, 1, bytes.Length);
             Array.Copy(lrc, 0, msgToSend, 13, lrc.Length);
-            msgToSend[15] = 13;  //'\r' 
-            msgToSend[16] = 10;  //'\n' 
-
-
-            string point = System.Text.Encoding.Default.GetString(msgToSend);
+            msgToSend[15] = BYTE_CR;
+            msgToSend[16] = BYTE_LF;
 
             return msgToSend;
         }
@@ -268,9 +262,9 @@ namespace AuroraChiller
             // Index 0 is ':' and 1-2 are the slave address. Indices 3-4 must be function "03" and
             // 5-6 the byte count 0x22 (17 registers). A different count means a different frame,
             // so no field is parsed from it.
-            if (responseMsg[3] != (byte)'0' || responseMsg[4] != (byte)'3')
+            if (responseMsg[3] != '0' || responseMsg[4] != '3')
                 return false;
-            if (responseMsg[5] != (byte)'2' || responseMsg[6] != (byte)'2')
+            if (responseMsg[5] != '2' || responseMsg[6] != '2')
                 return false;
 
             string returedMsg;
@@ -322,10 +316,10 @@ namespace AuroraChiller
         private bool ParsingTargetTempData(byte[] responseMsg)
         {
 
-            if (responseMsg[3] != (byte)'0' || responseMsg[4] != (byte)'3')
+            if (responseMsg[3] != '0' || responseMsg[4] != '3')
                 return false;
             // A one-register reply carries byte count 0x02, so the value sits at chars 7-10.
-            if (responseMsg[5] != (byte)'0' || responseMsg[6] != (byte)'2')
+            if (responseMsg[5] != '0' || responseMsg[6] != '2')
                 return false;
 
             string returedMsg;
@@ -505,7 +499,7 @@ namespace AuroraChiller
             // Must total 12 hex chars (2 address + 2 function + 4 register + 4 data) to fit the
             // 17-byte frame. A longer value throws in Array.Copy.
             string asciiMsg = ConvertSlaveAddressIntToString(_Config.SlaveAddress) + Func + Reg + value;
-            byte[] msgToSend = new byte[17];
+            byte[] msgToSend = new byte[LENGTH_READ_REGISTER_MSG];
 
             byte[] byteMsg = HexStringToByteArray(asciiMsg);
             byte[] bytes = System.Text.Encoding.Default.GetBytes(asciiMsg);
@@ -514,11 +508,8 @@ namespace AuroraChiller
             msgToSend[0] = (byte)':';
             Array.Copy(bytes, 0, msgToSend, 1, bytes.Length);
             Array.Copy(lrc, 0, msgToSend, 13, lrc.Length);
-            msgToSend[15] = 13;  //'\r' 
-            msgToSend[16] = 10;  //'\n' 
-
-
-            string point = System.Text.Encoding.Default.GetString(msgToSend);
+            msgToSend[15] = BYTE_CR;
+            msgToSend[16] = BYTE_LF;
 
             return msgToSend;
         }

@@ -28,7 +28,7 @@ namespace AuroraChiller
         /// </summary>
         public object Clone()
         {
-            var ret = new SmcChiller_HRSMonitoringItems
+            return new SmcChiller_HRSMonitoringItems
             {
                 TargetTemp = this.TargetTemp,
                 CurrentTemp = this.CurrentTemp,
@@ -40,8 +40,6 @@ namespace AuroraChiller
                 Status1 = this.Status1,
                 Status2 = this.Status2
             };
-
-            return ret;
         }
     }
 }

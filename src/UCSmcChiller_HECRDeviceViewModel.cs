@@ -140,30 +140,30 @@ namespace AuroraChiller
 
             // Each flag tests a single bit. For example, Status = 0x05 means run and light alarm
             // are on and heavy alarm is off.
-            this.IsChillerStatusRun = ((int)(tempMonitoringItems.Status & 0x01) > 0) ? true : false;
-            this.IsChillerStatusHeavyAlarm = ((int)(tempMonitoringItems.Status & 0x02) > 0) ? true : false;
-            this.IsChillerStatusLightAlarm = ((int)(tempMonitoringItems.Status & 0x04) > 0) ? true : false;
+            this.IsChillerStatusRun = ((tempMonitoringItems.Status & 0x01) > 0) ? true : false;
+            this.IsChillerStatusHeavyAlarm = ((tempMonitoringItems.Status & 0x02) > 0) ? true : false;
+            this.IsChillerStatusLightAlarm = ((tempMonitoringItems.Status & 0x04) > 0) ? true : false;
 
             // Bit 0x01 and bits 0x10 through 0x0400 of AlamSt1 are never read, so no flag on this
             // screen reflects them.
-            this.IsChillerErrorSystemError1 = ((int)(tempMonitoringItems.AlamSt1 & 0x02) > 0) ? true : false;
-            this.IsChillerErrorSystemError2 = ((int)(tempMonitoringItems.AlamSt1 & 0x04) > 0) ? true : false;
-            this.IsChillerErrorBackupDataError = ((int)(tempMonitoringItems.AlamSt1 & 0x08) > 0) ? true : false;
+            this.IsChillerErrorSystemError1 = ((tempMonitoringItems.AlamSt1 & 0x02) > 0) ? true : false;
+            this.IsChillerErrorSystemError2 = ((tempMonitoringItems.AlamSt1 & 0x04) > 0) ? true : false;
+            this.IsChillerErrorBackupDataError = ((tempMonitoringItems.AlamSt1 & 0x08) > 0) ? true : false;
             
-            this.IsChillerErrorDCpowersupplyfailure= ((int)(tempMonitoringItems.AlamSt1 & 0x0800) > 0) ? true : false;
-            this.IsChillerErrorInternalTemperatureSensorHighTemperatureFailure = ((int)(tempMonitoringItems.AlamSt1 & 0x1000) > 0) ? true : false;
-            this.IsChillerErrorInternalTemperatureSensorLowTemperatureFailure = ((int)(tempMonitoringItems.AlamSt1 & 0x2000) > 0) ? true : false;
-            this.IsChillerErrorThermostatAlarm = ((int)(tempMonitoringItems.AlamSt1 & 0x4000) > 0) ? true : false;
-            this.IsChillerErrorAbnormalOutputAlarm = ((int)(tempMonitoringItems.AlamSt1 & 0x8000) > 0) ? true : false;
+            this.IsChillerErrorDCpowersupplyfailure= ((tempMonitoringItems.AlamSt1 & 0x0800) > 0) ? true : false;
+            this.IsChillerErrorInternalTemperatureSensorHighTemperatureFailure = ((tempMonitoringItems.AlamSt1 & 0x1000) > 0) ? true : false;
+            this.IsChillerErrorInternalTemperatureSensorLowTemperatureFailure = ((tempMonitoringItems.AlamSt1 & 0x2000) > 0) ? true : false;
+            this.IsChillerErrorThermostatAlarm = ((tempMonitoringItems.AlamSt1 & 0x4000) > 0) ? true : false;
+            this.IsChillerErrorAbnormalOutputAlarm = ((tempMonitoringItems.AlamSt1 & 0x8000) > 0) ? true : false;
             // AlamSt2 uses bits 0x01 to 0x10 for alarms and 0x1000 and 0x2000 for the temperature
             // limit warnings.
-            this.IsChillerErrorLowCirculatingFlowRateAlarm = ((int)(tempMonitoringItems.AlamSt2 & 0x01) > 0) ? true : false;
-            this.IsChillerErrorInternalTemperatureSensorDisconnectionAlarm = ((int)(tempMonitoringItems.AlamSt2 & 0x02) > 0) ? true : false;
-            this.IsChillerErrorExternalTemperatureSensorDisconnectionAlarm = ((int)(tempMonitoringItems.AlamSt2 & 0x04) > 0) ? true : false;
-            this.IsChillerErrorAbnormalAutoTuningAlarm = ((int)(tempMonitoringItems.AlamSt2 & 0x08) > 0) ? true : false;
-            this.IsChillerErrorLowFluidLevelAlarm = ((int)(tempMonitoringItems.AlamSt2 & 0x10) > 0) ? true : false;
-            this.IsChillerErrorWRNTemperatureUpperLimit = ((int)(tempMonitoringItems.AlamSt2 & 0x1000) > 0) ? true : false;
-            this.IsChillerErrorWRNTemperatureLowerLimit = ((int)(tempMonitoringItems.AlamSt2 & 0x2000) > 0) ? true : false;
+            this.IsChillerErrorLowCirculatingFlowRateAlarm = ((tempMonitoringItems.AlamSt2 & 0x01) > 0) ? true : false;
+            this.IsChillerErrorInternalTemperatureSensorDisconnectionAlarm = ((tempMonitoringItems.AlamSt2 & 0x02) > 0) ? true : false;
+            this.IsChillerErrorExternalTemperatureSensorDisconnectionAlarm = ((tempMonitoringItems.AlamSt2 & 0x04) > 0) ? true : false;
+            this.IsChillerErrorAbnormalAutoTuningAlarm = ((tempMonitoringItems.AlamSt2 & 0x08) > 0) ? true : false;
+            this.IsChillerErrorLowFluidLevelAlarm = ((tempMonitoringItems.AlamSt2 & 0x10) > 0) ? true : false;
+            this.IsChillerErrorWRNTemperatureUpperLimit = ((tempMonitoringItems.AlamSt2 & 0x1000) > 0) ? true : false;
+            this.IsChillerErrorWRNTemperatureLowerLimit = ((tempMonitoringItems.AlamSt2 & 0x2000) > 0) ? true : false;
 
         }
 

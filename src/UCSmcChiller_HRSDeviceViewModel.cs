@@ -402,7 +402,7 @@ namespace AuroraChiller
             // would then throw inside the timer tick.
             SmcChiller_HRSMonitoringItems monitorItem = _SmcChiller._SmcChiller.GetMonitoringItems() as SmcChiller_HRSMonitoringItems;
             CurrentTemp = monitorItem.CurrentTemp;
-            SettingTemp = (double)(monitorItem.TargetTemp);
+            SettingTemp = monitorItem.TargetTemp;
 
             // Each flag is bit n of a 16-bit status word: (word >> n) & 1. For example, Status1 =
             // 0x0203 sets Run (bit 0), HeavyAlarm (bit 1) and Ready (bit 9), and leaves LightAlarm

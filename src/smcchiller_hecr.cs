@@ -98,7 +98,7 @@ namespace AuroraChiller
                 SimulTargetTemp = 10;
                 return 0;
             }
-            return (int)Err.NONE;
+            return Err.NONE;
         }
         /// <summary>
         /// Opens the port without Init, so the slave address is not validated on this path.
@@ -111,7 +111,7 @@ namespace AuroraChiller
         }
         public int PortClose()
         {
-            return (int)base.Close();
+            return base.Close();
         }
         #region APIs
         public bool GetConnected()
@@ -152,13 +152,13 @@ namespace AuroraChiller
         public int GetCurrentTemp(int Channel, out double temperature)
         {
             temperature = 0;
-            return (int)Err.NONE;
+            return Err.NONE;
         }
 
         public int GetTargetTemp(int channel, out double temperature)
         {
             temperature = 0;
-            return (int)Err.NONE;
+            return Err.NONE;
         }
 
         /// <summary>
@@ -169,12 +169,12 @@ namespace AuroraChiller
             if (IsSimul)
             {
                 temperature = SimulTargetTemp;
-                return (int)Err.NONE;
+                return Err.NONE;
             }
             else
             {
                 temperature = MonitoringItems.TargetTemp;
-                return (int)Err.NONE;
+                return Err.NONE;
             }
         }
 
@@ -198,8 +198,7 @@ namespace AuroraChiller
 
         private static string ConvertSlaveAddressIntToString(int address)
         {
-            string addrStr = string.Format("{0:00}", address);
-            return addrStr;
+            return string.Format("{0:00}", address);
         }
         /// <summary>
         /// Reads the block of status registers first, then the set temperature. If either read
@@ -240,8 +239,8 @@ namespace AuroraChiller
             // LRC at 13..14.
             Array.Copy(ascii, 0, message, 1, ascii.Length);
             Array.Copy(checksum, 0, message, 13, checksum.Length);
-            message[15] = 0x0D;
-            message[16] = 0x0A;
+            message[15] = BYTE_CR;
+            message[16] = BYTE_LF;
             return message;
         }
         /// <summary>
@@ -258,8 +257,8 @@ namespace AuroraChiller
             message[0] = (byte)':';
             Array.Copy(ascii, 0, message, 1, ascii.Length);
             Array.Copy(checksum, 0, message, 13, checksum.Length);
-            message[15] = 0x0D;
-            message[16] = 0x0A;
+            message[15] = BYTE_CR;
+            message[16] = BYTE_LF;
             return message;
         }
         /// <summary>
@@ -336,7 +335,7 @@ namespace AuroraChiller
                     byte[] responseMsg = new byte[LENGTH_RESPONSE_REGISTER_MSG];
                     // Reads from ':' up to LF into a 255-byte buffer. The parsers index fixed
                     // positions, so a shorter reply leaves zeros there.
-                    int iRead = ReadMessage(responseMsg, (byte)':', (byte)0x0A);
+                    int iRead = ReadMessage(responseMsg, (byte)':', BYTE_LF);
                     if (iRead <= 0)
                     {
                         Log.E("ReadError", "ReadRegister");
@@ -368,7 +367,7 @@ namespace AuroraChiller
                 if (base.Write(msg, 0))
                 {
                     byte[] responseMsg = new byte[LENGTH_RESPONSE_REGISTER_MSG];
-                    int iRead = ReadMessage(responseMsg, (byte)':', (byte)0x0A);
+                    int iRead = ReadMessage(responseMsg, (byte)':', BYTE_LF);
                     if (iRead <= 0)
                     {
                         Log.E("ReadError", "ReadTargetTemp");
@@ -415,7 +414,7 @@ namespace AuroraChiller
         }
         public int SetTargetTemp(string channel, double value)
         {
-            return (int)Err.NONE;
+            return Err.NONE;
         }
         /// <summary>
         /// The value is truncated to hundredths. For example 25.5 gives 2550, which is "09F6".
@@ -425,7 +424,7 @@ namespace AuroraChiller
             if (base.IsSimul)
             {
                 SimulTargetTemp = value;
-                return (int)Err.NONE;
+                return Err.NONE;
             }
             else
             {
@@ -456,7 +455,7 @@ namespace AuroraChiller
                 if (base.Write(msg, 0))
                 {
                     byte[] responseMsg = new byte[LENGTH_RESPONSE_REGISTER_MSG];
-                    int iRead = ReadMessage(responseMsg, (byte)':', (byte)0x0A);
+                    int iRead = ReadMessage(responseMsg, (byte)':', BYTE_LF);
                     if (iRead <= 0)
                     {
                         Log.E("ReadError", "WriteRegister");
@@ -487,8 +486,8 @@ namespace AuroraChiller
             message[0] = (byte)':';
             Array.Copy(ascii, 0, message, 1, ascii.Length);
             Array.Copy(checksum, 0, message, 13, checksum.Length);
-            message[15] = 0x0D;
-            message[16] = 0x0A;
+            message[15] = BYTE_CR;
+            message[16] = BYTE_LF;
             return message;
         }
         //LRC: Longitudinal Redundancy Check

@@ -602,7 +602,7 @@ namespace Scriber.Views.Devices
             // diffTime 45, it is 135/180 = 0.75, so a 200-pixel panel gives 150. With maxTime 0
             // and diffTime 0, it divides 0 by 0, giving NaN, and the cast to int is unspecified. A
             // negative diffTime gives a width wider than the panel.
-            double diffPercent = (double)(maxTime - diffTime) / (double)maxTime;
+            double diffPercent = (double)(maxTime - diffTime) / maxTime;
             return (int)(actualWidth * diffPercent);
         }
     }
