@@ -8,8 +8,8 @@ using System.Runtime.CompilerServices;
 namespace AuroraChiller
 {
     /// <summary>
-    /// Picks the device view model that matches the configured chiller type. The view presumably
-    /// chooses its template from the type of SelectedViewModel.
+    /// Picks the device view model that matches the configured chiller type. The view chooses
+    /// its template from the type of SelectedViewModel.
     /// </summary>
     public class UCChillerViewModel : NotifyPropertyChangedBase
     {
